@@ -442,10 +442,9 @@ class FileMover : IDisposable
 
 
         conFiles = profile.GetFiles("Controls.con");
-        // profile.ToString() gives the path the DirectoryInfo was built with. This check finds the
-        // file only when that path is the profile folder's name under Profiles; otherwise the
-        // default file is returned.
-        if (File.Exists(MyDocumentsPath() + "/Battlefield 2/Profiles/" + profile.ToString() + "/Controls.con"))
+        // profile.Name is the profile folder's name under Profiles. When it holds no Controls.con
+        // the default file is returned.
+        if (File.Exists(MyDocumentsPath() + "/Battlefield 2/Profiles/" + profile.Name + "/Controls.con"))
         {
 
             // If several files matched, only the last one's parsed text would be returned.
@@ -694,7 +693,7 @@ class FileMover : IDisposable
 
 
         genFiles = profile.GetFiles("General.con");
-        if (File.Exists(MyDocumentsPath() + "/Battlefield 2/Profiles/" + profile.ToString() + "/General.con"))
+        if (File.Exists(MyDocumentsPath() + "/Battlefield 2/Profiles/" + profile.Name + "/General.con"))
         {
 
             foreach (FileInfo file2 in genFiles)
@@ -753,9 +752,7 @@ class FileMover : IDisposable
                     }
 
                 }
-                // WriteLine adds a line break after the remaining text. If the source already
-                // ended with one, the result ends with one extra empty line.
-                strWriter.WriteLine(sReader.ReadToEnd());
+                strWriter.Write(sReader.ReadToEnd());
 
                 sReader.Close();
 
@@ -858,7 +855,7 @@ class FileMover : IDisposable
                     }
 
                 }
-                strWriter.WriteLine(sReader.ReadToEnd());
+                strWriter.Write(sReader.ReadToEnd());
 
                 sReader.Close();
                 temp = strWriter.ToString();

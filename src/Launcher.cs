@@ -12,6 +12,12 @@ class Launcher
         Run(args);
     }
 
+    [STAThread]
+    static void Main(string[] args)
+    {
+        new Launcher(args);
+    }
+
     public void Run(string[] args)
     {
         #region Variable Declarations
@@ -19,15 +25,12 @@ class Launcher
         string BF2Location = null;
 
         // When the launcher sits inside a mods folder, the game folder is everything before
-        // "\mods". The split needs a backslash before "mods", so a path that only has "mods/"
-        // yields the whole path unchanged.
+        // "\mods" or "/mods".
         if (AppLocation.Contains("mods/") || AppLocation.Contains("mods\\"))
-            BF2Location = AppLocation.Split(new string[]{ "\\mods" }, StringSplitOptions.None)[0].ToString();
+            BF2Location = AppLocation.Split(new string[]{ "\\mods", "/mods" }, StringSplitOptions.None)[0].ToString();
         else
         {
-            // If the key exists but has no InstallDir, the default "" is returned rather than
-            // null, and the file dialog is skipped.
-            BF2Location = (string)Registry.GetValue("HKEY_LOCAL_MACHINE\\SOFTWARE\\Black Sand Studios\\Project Reality", "InstallDir", "");
+            BF2Location = (string)Registry.GetValue("HKEY_LOCAL_MACHINE\\SOFTWARE\\Black Sand Studios\\Project Reality", "InstallDir", null);
             if (BF2Location == null)
             {
                 System.Windows.Forms.MessageBox.Show("pr_sp.exe cannot find your BF2.exe installation, please locate it with the Open File Dialog that pops up. Please press OK.");
@@ -135,24 +138,24 @@ class Launcher
             // Stage 1: General.con is rewritten with the text GetGeneralFiles returned for this
             // profile before the game starts. The attributes read here are put back at the end so
             // the file keeps its flags.
-            if (File.Exists(FM.MyDocumentsPath() + "/Battlefield 2/Profiles/" + profileDir.ToString() + "/General.con"))
+            if (File.Exists(FM.MyDocumentsPath() + "/Battlefield 2/Profiles/" + profileDir.Name + "/General.con"))
             {
-                attribute = File.GetAttributes(FM.MyDocumentsPath() + "/Battlefield 2/Profiles/" + profileDir.ToString() + "/General.con");
+                attribute = File.GetAttributes(FM.MyDocumentsPath() + "/Battlefield 2/Profiles/" + profileDir.Name + "/General.con");
                 // A read-only file could not be deleted and recreated below, so any flags other
                 // than Normal are cleared first.
-                if (File.GetAttributes(FM.MyDocumentsPath() + "/Battlefield 2/Profiles/" + profileDir.ToString() + "/General.con") != System.IO.FileAttributes.Normal)
+                if (File.GetAttributes(FM.MyDocumentsPath() + "/Battlefield 2/Profiles/" + profileDir.Name + "/General.con") != System.IO.FileAttributes.Normal)
                 {
-                    File.SetAttributes(FM.MyDocumentsPath() + "/Battlefield 2/Profiles/" + profileDir.ToString() + "/General.con", System.IO.FileAttributes.Normal);
+                    File.SetAttributes(FM.MyDocumentsPath() + "/Battlefield 2/Profiles/" + profileDir.Name + "/General.con", System.IO.FileAttributes.Normal);
                 }
             }
 
-            if (File.Exists(FM.MyDocumentsPath() + "/Battlefield 2/Profiles/" + profileDir.ToString() + "/General.con"))
+            if (File.Exists(FM.MyDocumentsPath() + "/Battlefield 2/Profiles/" + profileDir.Name + "/General.con"))
             {
-                File.Delete(FM.MyDocumentsPath() + "/Battlefield 2/Profiles/" + profileDir.ToString() + "/General.con");
+                File.Delete(FM.MyDocumentsPath() + "/Battlefield 2/Profiles/" + profileDir.Name + "/General.con");
             }
             try
             {
-                sw = File.CreateText(FM.MyDocumentsPath() + "/Battlefield 2/Profiles/" + profileDir.ToString() + "/General.con");
+                sw = File.CreateText(FM.MyDocumentsPath() + "/Battlefield 2/Profiles/" + profileDir.Name + "/General.con");
                 sw.Write(r);
                 sw.Close();
             }
@@ -165,7 +168,7 @@ class Launcher
 
             // This throws when General.con could not be recreated. When the profile had no
             // General.con, attribute still holds the previous profile's value or the default.
-            File.SetAttributes(FM.MyDocumentsPath() + "/Battlefield 2/Profiles/" + profileDir.ToString() + "/General.con", attribute);
+            File.SetAttributes(FM.MyDocumentsPath() + "/Battlefield 2/Profiles/" + profileDir.Name + "/General.con", attribute);
         }
         
         SW.WriteLine("Launching BF2");
@@ -217,18 +220,18 @@ class Launcher
 
             // Unlike the first pass there is no existence check here, so a missing General.con
             // throws.
-            attribute = File.GetAttributes(FM.MyDocumentsPath() + "/Battlefield 2/Profiles/" + profileDir.ToString() + "/General.con");
-            if (File.GetAttributes(FM.MyDocumentsPath() + "/Battlefield 2/Profiles/" + profileDir.ToString() + "/General.con") != System.IO.FileAttributes.Normal)
+            attribute = File.GetAttributes(FM.MyDocumentsPath() + "/Battlefield 2/Profiles/" + profileDir.Name + "/General.con");
+            if (File.GetAttributes(FM.MyDocumentsPath() + "/Battlefield 2/Profiles/" + profileDir.Name + "/General.con") != System.IO.FileAttributes.Normal)
             {
-                File.SetAttributes(FM.MyDocumentsPath() + "/Battlefield 2/Profiles/" + profileDir.ToString() + "/General.con", System.IO.FileAttributes.Normal);
+                File.SetAttributes(FM.MyDocumentsPath() + "/Battlefield 2/Profiles/" + profileDir.Name + "/General.con", System.IO.FileAttributes.Normal);
             }
-            if (File.Exists(FM.MyDocumentsPath() + "/Battlefield 2/Profiles/" + profileDir.ToString() + "/General.con"))
+            if (File.Exists(FM.MyDocumentsPath() + "/Battlefield 2/Profiles/" + profileDir.Name + "/General.con"))
             {
-                File.Delete(FM.MyDocumentsPath() + "/Battlefield 2/Profiles/" + profileDir.ToString() + "/General.con");
+                File.Delete(FM.MyDocumentsPath() + "/Battlefield 2/Profiles/" + profileDir.Name + "/General.con");
             }
             try
             {
-                sw = File.CreateText(FM.MyDocumentsPath() + "/Battlefield 2/Profiles/" + profileDir.ToString() + "/General.con");
+                sw = File.CreateText(FM.MyDocumentsPath() + "/Battlefield 2/Profiles/" + profileDir.Name + "/General.con");
                 sw.Write(r);
                 sw.Close();
             }
@@ -239,7 +242,7 @@ class Launcher
                 sw.Close();
             }
 
-            File.SetAttributes(FM.MyDocumentsPath() + "/Battlefield 2/Profiles/" + profileDir.ToString() + "/General.con", attribute);
+            File.SetAttributes(FM.MyDocumentsPath() + "/Battlefield 2/Profiles/" + profileDir.Name + "/General.con", attribute);
         }
 
         // The log is written inside the mod folder and replaces the one from the last run.
