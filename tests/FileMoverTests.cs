@@ -18,7 +18,7 @@ public class FileMoverTests
     public void GeneralSwapIsUndoneExactly()
     {
         string folder = NewFolder(Path.GetTempPath());
-        string original = "GeneralSettings.setSortOrder 0\nGeneralSettings.setBuddytagColor 0 0 0\nGeneralSettings.setSquadtagColor 0 255 0\n";
+        string original = LauncherTests.General;
         File.WriteAllText(folder + "/General.con", original);
         FileMover FM = new FileMover("mods/pr_sp", folder);
 
