@@ -5,7 +5,7 @@ using Xunit;
 
 public class LauncherTests
 {
-    const string General = "GeneralSettings.setSortOrder 0\nGeneralSettings.setBuddytagColor 0 0 0\nGeneralSettings.setSquadtagColor 0 255 0\n";
+    internal const string General = "GeneralSettings.setSortOrder 0\nGeneralSettings.setBuddytagColor 0 0 0\nGeneralSettings.setSquadtagColor 0 255 0\n";
 
     // The test's output folder, where the build put pr_sp.exe and the stand-in BF2.exe.
     static readonly string Built = System.AppDomain.CurrentDomain.BaseDirectory;
