@@ -835,6 +835,7 @@ class FileMover : IDisposable
                     // still carries genReplaceLine rather than the black color.
                     if (!temp.Contains("GeneralSettings"))
                     {
+                        sReader.Close();
                         return WriteDefaultGeneralFile();
                     }
 

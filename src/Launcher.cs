@@ -36,7 +36,10 @@ class Launcher
                 System.Windows.Forms.MessageBox.Show("pr_sp.exe cannot find your BF2.exe installation, please locate it with the Open File Dialog that pops up. Please press OK.");
                 System.Windows.Forms.OpenFileDialog open = new System.Windows.Forms.OpenFileDialog();
                 open.Filter = "BF2 file(BF2.exe)|*.exe";
-                open.ShowDialog();
+                // Without a chosen file there is no game to start and nothing is stored, so the
+                // next start asks again.
+                if (open.ShowDialog() != System.Windows.Forms.DialogResult.OK)
+                    return;
                 // Trims the characters of the file name off the end of the chosen path, and then
                 // any trailing backslashes, to leave the folder. This removes a character set, not
                 // a suffix, so folder letters that also appear in the name get trimmed too.
@@ -46,8 +49,15 @@ class Launcher
                 BF2Location = BF2Location.TrimEnd(charsToTrimName);
                 BF2Location = BF2Location.TrimEnd(charsToTrimSlash);
                 // Stores the folder so the dialog is asked once. Writing under HKEY_LOCAL_MACHINE
-                // needs administrator rights.
-                Registry.SetValue("HKEY_LOCAL_MACHINE\\SOFTWARE\\Black Sand Studios\\Project Reality", "InstallDir", BF2Location);
+                // needs administrator rights; without them nothing is stored and the game still
+                // starts from the chosen folder.
+                try
+                {
+                    Registry.SetValue("HKEY_LOCAL_MACHINE\\SOFTWARE\\Black Sand Studios\\Project Reality", "InstallDir", BF2Location);
+                }
+                catch (UnauthorizedAccessException)
+                {
+                }
             }
         }
         string Gamelocation = BF2Location;
@@ -87,8 +97,8 @@ class Launcher
         {
             // Builds the mod path from the launcher folder below the game folder. The 6 skips the
             // game folder's separator plus "mods" and its separator, so "C:\Game\mods\pr_sp"
-            // becomes "mods/pr_sp".
-            if (AppLocation != null && Gamelocation != null && AppLocation.Contains(Gamelocation))
+            // becomes "mods/pr_sp". A launcher in the game folder itself gets the default.
+            if (AppLocation != null && Gamelocation != null && AppLocation.Contains(Gamelocation) && AppLocation.Length > Gamelocation.Length + 6)
                 myDocumentPath = "mods/" + AppLocation.Remove(0, Gamelocation.Length + 6);
             else
                 myDocumentPath = "mods/pr_sp";
@@ -135,6 +145,7 @@ class Launcher
         foreach (DirectoryInfo profileDir in di)
         {
             r = FM.GetGeneralFiles(profileDir);
+            attribute = System.IO.FileAttributes.Normal;
             // Stage 1: General.con is rewritten with the text GetGeneralFiles returned for this
             // profile before the game starts. The attributes read here are put back at the end so
             // the file keeps its flags.
@@ -167,7 +178,7 @@ class Launcher
             }
 
             // This throws when General.con could not be recreated. When the profile had no
-            // General.con, attribute still holds the previous profile's value or the default.
+            // General.con, the new file gets Normal.
             File.SetAttributes(FM.MyDocumentsPath() + "/Battlefield 2/Profiles/" + profileDir.Name + "/General.con", attribute);
         }
         

@@ -24,20 +24,48 @@ public class LauncherTests
     }
 
     // Starts pr_sp.exe from launcherDir with mono, as a user does, and returns what the stand-in
-    // game recorded: its command line and its working folder.
-    static string[] Launch(string root, string launcherDir, string registry, string args)
+    // game recorded: its command line and its working folder, or null when it was not started.
+    // With a display, answer plays the user at the launcher's windows while it runs.
+    static string[] Launch(string root, string launcherDir, string registry, string args, string display = null, System.Action answer = null)
     {
         Directory.CreateDirectory(launcherDir);
         File.Copy(Built + "/pr_sp.exe", launcherDir + "/pr_sp.exe", true);
+        File.Delete(root + "/game/BF2.exe.run");
         ProcessStartInfo start = new ProcessStartInfo("mono", "\"" + launcherDir + "/pr_sp.exe\" " + args);
         start.UseShellExecute = false;
         start.EnvironmentVariables["HOME"] = root + "/home";
         start.EnvironmentVariables["MONO_IOMAP"] = "all";
         if (registry != null)
             start.EnvironmentVariables["MONO_REGISTRY_PATH"] = registry;
+        if (display != null)
+            start.EnvironmentVariables["DISPLAY"] = display;
         using (Process process = Process.Start(start))
+        {
+            if (answer != null)
+                answer();
             Assert.True(process.WaitForExit(60000));
-        return File.ReadAllLines(root + "/game/BF2.exe.run");
+        }
+        return File.Exists(root + "/game/BF2.exe.run") ? File.ReadAllLines(root + "/game/BF2.exe.run") : null;
+    }
+
+    // Plays the user at the launcher's windows with xdotool, one step after another; a search
+    // with --sync waits for its window.
+    static void Xdotool(string display, params string[] steps)
+    {
+        foreach (string step in steps)
+        {
+            ProcessStartInfo start = new ProcessStartInfo("xdotool", step);
+            start.UseShellExecute = false;
+            start.EnvironmentVariables["DISPLAY"] = display;
+            using (Process process = Process.Start(start))
+            {
+                bool exited = process.WaitForExit(30000);
+                if (!exited)
+                    process.Kill();
+                Assert.True(exited, "xdotool " + step);
+            }
+            System.Threading.Thread.Sleep(500);
+        }
     }
 
     [Fact]
@@ -75,5 +103,39 @@ public class LauncherTests
         string[] run = Launch(root, root + "/launcher", root + "/registry", "");
 
         Assert.Equal(new[] { "+modPath mods/pr_sp +menu 1", root + "/game" }, run);
+        // A launcher in the game folder itself takes the default mod.
+        Assert.Equal(run, Launch(root, root + "/game", root + "/registry", ""));
+    }
+
+    [Fact]
+    public void GameFolderAskedForAndStored()
+    {
+        string root = NewGame();
+        string registry = root + "/registry";
+        ProcessStartInfo start = new ProcessStartInfo("Xvfb", "-displayfd 1 -nolisten tcp");
+        start.UseShellExecute = false;
+        start.RedirectStandardOutput = true;
+        using (Process xvfb = Process.Start(start))
+        {
+            try
+            {
+                // Xvfb picks a free display and writes its number once it takes clients.
+                string display = ":" + xvfb.StandardOutput.ReadLine();
+
+                // The message is answered with OK, then the file dialog is cancelled: the game is
+                // not started and nothing is stored, so the next start asks again.
+                Assert.Null(Launch(root, root + "/launcher", registry, "", display, () => Xdotool(display,
+                    "search --sync --onlyvisible --name ^OK$", "key Return", "search --sync --onlyvisible --name ^Open$", "key Escape")));
+                string[] run = Launch(root, root + "/launcher", registry, "", display, () => Xdotool(display,
+                    "search --sync --onlyvisible --name ^OK$", "key Return", "search --sync --onlyvisible --name ^Open$", "type " + root + "/game/BF2.exe", "key Return"));
+                Assert.Equal(new[] { "+modPath mods/pr_sp +menu 1", root + "/game" }, run);
+            }
+            finally
+            {
+                xvfb.Kill();
+            }
+        }
+        // The chosen folder was stored: a start with no display finds the game without asking.
+        Assert.Equal(new[] { "+modPath mods/pr_sp +menu 1", root + "/game" }, Launch(root, root + "/launcher", registry, ""));
     }
 }
