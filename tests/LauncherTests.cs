@@ -25,8 +25,8 @@ public class LauncherTests
 
     // Starts pr_sp.exe from launcherDir with mono, as a user does, and returns what the stand-in
     // game recorded: its command line and its working folder, or null when it was not started.
-    // With a display, answer plays the user at the launcher's windows while it runs.
-    static string[] Launch(string root, string launcherDir, string registry, string args, string display = null, System.Action answer = null)
+    // With a display, the xdotool steps play the user at the launcher's windows while it runs.
+    static string[] Launch(string root, string launcherDir, string registry, string args, string display = null, params string[] steps)
     {
         Directory.CreateDirectory(launcherDir);
         File.Copy(Built + "/pr_sp.exe", launcherDir + "/pr_sp.exe", true);
@@ -41,8 +41,7 @@ public class LauncherTests
             start.EnvironmentVariables["DISPLAY"] = display;
         using (Process process = Process.Start(start))
         {
-            if (answer != null)
-                answer();
+            Xdotool(display, steps);
             Assert.True(process.WaitForExit(60000));
         }
         return File.Exists(root + "/game/BF2.exe.run") ? File.ReadAllLines(root + "/game/BF2.exe.run") : null;
@@ -124,10 +123,10 @@ public class LauncherTests
 
                 // The message is answered with OK, then the file dialog is cancelled: the game is
                 // not started and nothing is stored, so the next start asks again.
-                Assert.Null(Launch(root, root + "/launcher", registry, "", display, () => Xdotool(display,
-                    "search --sync --onlyvisible --name ^OK$", "key Return", "search --sync --onlyvisible --name ^Open$", "key Escape")));
-                string[] run = Launch(root, root + "/launcher", registry, "", display, () => Xdotool(display,
-                    "search --sync --onlyvisible --name ^OK$", "key Return", "search --sync --onlyvisible --name ^Open$", "type " + root + "/game/BF2.exe", "key Return"));
+                Assert.Null(Launch(root, root + "/launcher", registry, "", display,
+                    "search --sync --onlyvisible --name ^OK$", "key Return", "search --sync --onlyvisible --name ^Open$", "key Escape"));
+                string[] run = Launch(root, root + "/launcher", registry, "", display,
+                    "search --sync --onlyvisible --name ^OK$", "key Return", "search --sync --onlyvisible --name ^Open$", "type " + root + "/game/BF2.exe", "key Return");
                 Assert.Equal(new[] { "+modPath mods/pr_sp +menu 1", root + "/game" }, run);
             }
             finally
