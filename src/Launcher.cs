@@ -61,7 +61,7 @@ class Launcher
             }
         }
         string Gamelocation = BF2Location;
-        string myDocumentPath;
+        string modPath;
         string CommandLineArgs;
         string StringLogger;
         DirectoryInfo d;
@@ -73,7 +73,7 @@ class Launcher
         System.Diagnostics.Process process = null;
         #endregion
 
-        myDocumentPath = "";
+        modPath = "";
         CommandLineArgs = "";
         StringLogger = "";
         StringWriter SW = new StringWriter();
@@ -86,22 +86,22 @@ class Launcher
                 if (arg.Contains("mods/"))
                 {
                     // The last argument that contains "mods/" becomes the mod path.
-                    myDocumentPath = string.Copy(arg);
+                    modPath = string.Copy(arg);
                 }
             }
             CommandLineArgs = CommandLineArgs.Trim();
         }
 
         //If mods/pr are not set then modify based on launcher location or set default pr_sp
-        if (myDocumentPath.Equals(""))
+        if (modPath.Equals(""))
         {
             // Builds the mod path from the launcher folder below the game folder. The 6 skips the
             // game folder's separator plus "mods" and its separator, so "C:\Game\mods\pr_sp"
             // becomes "mods/pr_sp". A launcher in the game folder itself gets the default.
             if (AppLocation != null && Gamelocation != null && AppLocation.Contains(Gamelocation) && AppLocation.Length > Gamelocation.Length + 6)
-                myDocumentPath = "mods/" + AppLocation.Remove(0, Gamelocation.Length + 6);
+                modPath = "mods/" + AppLocation.Remove(0, Gamelocation.Length + 6);
             else
-                myDocumentPath = "mods/pr_sp";
+                modPath = "mods/pr_sp";
         }
         // Removes the default mod arguments so that "+modPath … +menu 1" is not repeated when it
         // is put in front below.
@@ -118,11 +118,11 @@ class Launcher
 
         if (CommandLineArgs.Equals(""))
         {
-            CommandLineArgs = "+modPath " + myDocumentPath + " +menu 1";
+            CommandLineArgs = "+modPath " + modPath + " +menu 1";
         }
         else
         {
-            CommandLineArgs = "+modPath " + myDocumentPath + " +menu 1 " + CommandLineArgs;
+            CommandLineArgs = "+modPath " + modPath + " +menu 1 " + CommandLineArgs;
             CommandLineArgs = CommandLineArgs.Trim();
         }
         SW.WriteLine("PR command line args sent to BF2: {0}", CommandLineArgs);
@@ -130,7 +130,7 @@ class Launcher
         try
         {
             // If this fails, FM stays null and the first use of FM.MyDocumentsPath below throws.
-            FM = new FileMover(myDocumentPath, Gamelocation);
+            FM = new FileMover(modPath, Gamelocation);
         }
         catch (Exception ee)
         {
@@ -257,13 +257,13 @@ class Launcher
         }
 
         // The log is written inside the mod folder and replaces the one from the last run.
-        if (File.Exists(FM.MyBF2path() + "/" + myDocumentPath + "/pr_sp.log"))
+        if (File.Exists(FM.MyBF2path() + "/" + modPath + "/pr_sp.log"))
         {
-            File.Delete(FM.MyBF2path() + "/" + myDocumentPath + "/pr_sp.log");
+            File.Delete(FM.MyBF2path() + "/" + modPath + "/pr_sp.log");
         }
         try
         {
-            sw = File.CreateText(FM.MyBF2path() + "/" + myDocumentPath + "/pr_sp.log");
+            sw = File.CreateText(FM.MyBF2path() + "/" + modPath + "/pr_sp.log");
             StringLogger = SW.GetStringBuilder().ToString();
             sw.Write(StringLogger);
             sw.Close();
