@@ -60,7 +60,6 @@ class Launcher
                 }
             }
         }
-        string Gamelocation = BF2Location;
         string modPath;
         string CommandLineArgs;
         string StringLogger;
@@ -77,7 +76,7 @@ class Launcher
         CommandLineArgs = "";
         StringLogger = "";
         StringWriter SW = new StringWriter();
-        SW.WriteLine(Gamelocation);
+        SW.WriteLine(BF2Location);
         if (args != null)
         {
             foreach (string arg in args)
@@ -98,8 +97,8 @@ class Launcher
             // Builds the mod path from the launcher folder below the game folder. The 6 skips the
             // game folder's separator plus "mods" and its separator, so "C:\Game\mods\pr_sp"
             // becomes "mods/pr_sp". A launcher in the game folder itself gets the default.
-            if (AppLocation != null && Gamelocation != null && AppLocation.Contains(Gamelocation) && AppLocation.Length > Gamelocation.Length + 6)
-                modPath = "mods/" + AppLocation.Remove(0, Gamelocation.Length + 6);
+            if (AppLocation != null && BF2Location != null && AppLocation.Contains(BF2Location) && AppLocation.Length > BF2Location.Length + 6)
+                modPath = "mods/" + AppLocation.Remove(0, BF2Location.Length + 6);
             else
                 modPath = "mods/pr_sp";
         }
@@ -130,7 +129,7 @@ class Launcher
         try
         {
             // If this fails, FM stays null and the first use of FM.MyDocumentsPath below throws.
-            FM = new FileMover(modPath, Gamelocation);
+            FM = new FileMover(modPath, BF2Location);
         }
         catch (Exception ee)
         {
