@@ -27,7 +27,7 @@ class Launcher
         // When the launcher sits inside a mods folder, the game folder is everything before
         // "\mods" or "/mods".
         if (AppLocation.Contains("mods/") || AppLocation.Contains("mods\\"))
-            BF2Location = AppLocation.Split(new string[]{ "\\mods", "/mods" }, StringSplitOptions.None)[0].ToString();
+            BF2Location = AppLocation.Split(new string[]{ "\\mods", "/mods" }, StringSplitOptions.None)[0];
         else
         {
             BF2Location = (string)Registry.GetValue("HKEY_LOCAL_MACHINE\\SOFTWARE\\Black Sand Studios\\Project Reality", "InstallDir", null);
@@ -45,7 +45,7 @@ class Launcher
                 // a suffix, so folder letters that also appear in the name get trimmed too.
                 char[] charsToTrimName = open.SafeFileName.ToCharArray();
                 char[] charsToTrimSlash = { '\\' };
-                BF2Location = open.FileName.ToString();
+                BF2Location = open.FileName;
                 BF2Location = BF2Location.TrimEnd(charsToTrimName);
                 BF2Location = BF2Location.TrimEnd(charsToTrimSlash);
                 // Stores the folder so the dialog is asked once. Writing under HKEY_LOCAL_MACHINE
@@ -62,7 +62,6 @@ class Launcher
         }
         string modPath;
         string CommandLineArgs;
-        string StringLogger;
         DirectoryInfo d;
         DirectoryInfo[] di;
         FileMover FM = null;
@@ -74,7 +73,6 @@ class Launcher
 
         modPath = "";
         CommandLineArgs = "";
-        StringLogger = "";
         StringWriter SW = new StringWriter();
         SW.WriteLine(BF2Location);
         if (args != null)
@@ -85,7 +83,7 @@ class Launcher
                 if (arg.Contains("mods/"))
                 {
                     // The last argument that contains "mods/" becomes the mod path.
-                    modPath = string.Copy(arg);
+                    modPath = arg;
                 }
             }
             CommandLineArgs = CommandLineArgs.Trim();
@@ -263,8 +261,7 @@ class Launcher
         try
         {
             sw = File.CreateText(FM.MyBF2path() + "/" + modPath + "/pr_sp.log");
-            StringLogger = SW.GetStringBuilder().ToString();
-            sw.Write(StringLogger);
+            sw.Write(SW.ToString());
             sw.Close();
         }
         catch (Exception)
