@@ -62,10 +62,10 @@ class Launcher
         }
         string modPath;
         string CommandLineArgs;
-        DirectoryInfo d;
-        DirectoryInfo[] di;
+        DirectoryInfo profilesDir;
+        DirectoryInfo[] profileDirs;
         FileMover FM = null;
-        string r;
+        string generalText;
         StreamWriter sw = null;
         System.IO.FileAttributes attribute = default(System.IO.FileAttributes);
         System.Diagnostics.Process process = null;
@@ -137,11 +137,11 @@ class Launcher
 
         //The copying of general.con will not be overwritten on the user profile and will be 
         //protected during the run of SP
-        d = new DirectoryInfo(FM.MyDocumentsPath() + "/Battlefield 2/Profiles");
-        di = d.GetDirectories();
-        foreach (DirectoryInfo profileDir in di)
+        profilesDir = new DirectoryInfo(FM.MyDocumentsPath() + "/Battlefield 2/Profiles");
+        profileDirs = profilesDir.GetDirectories();
+        foreach (DirectoryInfo profileDir in profileDirs)
         {
-            r = FM.GetGeneralFiles(profileDir);
+            generalText = FM.GetGeneralFiles(profileDir);
             attribute = System.IO.FileAttributes.Normal;
             // Stage 1: General.con is rewritten with the text GetGeneralFiles returned for this
             // profile before the game starts. The attributes read here are put back at the end so
@@ -164,7 +164,7 @@ class Launcher
             try
             {
                 sw = File.CreateText(FM.MyDocumentsPath() + "/Battlefield 2/Profiles/" + profileDir.Name + "/General.con");
-                sw.Write(r);
+                sw.Write(generalText);
                 sw.Close();
             }
             catch (Exception e)
@@ -219,12 +219,12 @@ class Launcher
         SW.WriteLine();
 
         //The Copying of General.con will only do this if the player changes options in Singleplayer
-        foreach (DirectoryInfo profileDir in di)
+        foreach (DirectoryInfo profileDir in profileDirs)
         {
             // Stage 2 runs after the game has exited and writes back the text ReplaceGeneralFiles
             // returns for each profile. It uses the same directory list taken before launch, so
             // profiles created during play are skipped.
-            r = FM.ReplaceGeneralFiles(profileDir);
+            generalText = FM.ReplaceGeneralFiles(profileDir);
 
             // Unlike the first pass there is no existence check here, so a missing General.con
             // throws.
@@ -240,7 +240,7 @@ class Launcher
             try
             {
                 sw = File.CreateText(FM.MyDocumentsPath() + "/Battlefield 2/Profiles/" + profileDir.Name + "/General.con");
-                sw.Write(r);
+                sw.Write(generalText);
                 sw.Close();
             }
             catch (Exception e)
