@@ -435,10 +435,8 @@ class FileMover : IDisposable
     /// </summary>
     public String GetConFiles(DirectoryInfo profile)
     {
-        int cnt;
         String output=null;
-        FileInfo[] conFiles=null; ;
-        FileInfo file=null; ;
+        FileInfo[] conFiles=null;
 
 
         conFiles = profile.GetFiles("Controls.con");
@@ -448,9 +446,8 @@ class FileMover : IDisposable
         {
 
             // If several files matched, only the last one's parsed text would be returned.
-            foreach (FileInfo file2 in conFiles)
+            foreach (FileInfo file in conFiles)
             {
-                file = file2;
                 output = ParseConFiles(file);
             }
             
@@ -516,8 +513,7 @@ class FileMover : IDisposable
                         // the same text.
                         if (temp.Contains(removeHackLine2))
                         {
-                            temp = replaceLine;
-                            strWriter.WriteLine(temp);
+                            strWriter.WriteLine(replaceLine);
                         }
                         else
                         {
@@ -684,10 +680,8 @@ class FileMover : IDisposable
     /// </summary>
     public String GetGeneralFiles(DirectoryInfo profile)
     {
-        int cnt;
         String output = null;
-        FileInfo[] genFiles = null; ;
-        FileInfo file=null;
+        FileInfo[] genFiles = null;
 
         
 
@@ -696,9 +690,8 @@ class FileMover : IDisposable
         if (File.Exists(MyDocumentsPath() + "/Battlefield 2/Profiles/" + profile.Name + "/General.con"))
         {
 
-            foreach (FileInfo file2 in genFiles)
+            foreach (FileInfo file in genFiles)
             {
-                file=file2;
                 output = ParseGeneralFiles(file);
             }
             
@@ -737,8 +730,7 @@ class FileMover : IDisposable
                     // values are not touched. Only the first matching buddy line is changed.
                     if (temp.Contains(genBuddyLine))
                     {
-                        temp = genReplaceLine;
-                        strWriter.WriteLine(temp);
+                        strWriter.WriteLine(genReplaceLine);
                         foundLine = true;
                     }
                     else if (temp.Contains(genReplaceLine))
@@ -790,20 +782,17 @@ class FileMover : IDisposable
     /// </summary>
     public String ReplaceGeneralFiles(DirectoryInfo profile)
     {
-        int cnt;
         FileInfo[] genFiles = null;
         String returnString = null;
-        FileInfo genFile =null;
 
      
 
         genFiles = profile.GetFiles("General.con");
 
 
-        foreach (FileInfo genFile2 in genFiles)
+        foreach (FileInfo genFile in genFiles)
         {
            
-            genFile = genFile2;
             returnString = ReturnGeneralFiles(genFile);
             
                 
@@ -841,8 +830,7 @@ class FileMover : IDisposable
 
                     if (temp.Contains(genReplaceLine))
                     {
-                        temp = genBuddyLine;
-                        strWriter.WriteLine(temp);
+                        strWriter.WriteLine(genBuddyLine);
                         foundLine = true;
                     }
                     else if (temp.Contains(genBuddyLine))
